@@ -94,12 +94,77 @@ namespace Bygdeinventering.Controls
 	            }
 	        }
 	    }
+
+        public BuildingLabel(string labelText)
+        {
+            LabelText = labelText;
+            ConnectedLines = new List<Line>();
+            BorderThickness = new Thickness(3);
+            Background = new SolidColorBrush(CustomBackgroundColor);
+            BorderBrush = new SolidColorBrush(CustomBorderColor);
+            IsInCanvas = false;
+            AllowDrop = true;
+
+            MouseLeftButtonDown += BuildingLabel_MouseLeftButtonDown;
+            MouseLeftButtonUp += BuildingLabel_MouseLeftButtonUp;
+            MouseMove += BuildingLabel_MouseMove;
+            MouseEnter += BuildingLabel_MouseEnter;
+            DragEnter += BuildingLabel_DragEnter;
+            DragLeave += BuildingLabel_DragLeave;
+            Drop += BuildingLabel_Drop;
+
+            // Layouten som UpdateStatusBoxes och UpdateThumbnail letar efter
+            var rootGrid = new Grid();
+            rootGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            rootGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(ThumbnailColumnWidth) });
+
+            var innerGrid = new Grid();
+            innerGrid.RowDefinitions.Add(new RowDefinition());
+            innerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            innerGrid.Children.Add(new TextBlock { Text = labelText, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(4) });
+
+            // Klar, Fritext, Att göra
+            var statusPanel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(4) };
+            for (int i = 0; i < 3; i++)
+                statusPanel.Children.Add(new Border { Width = 14, Height = 14, Margin = new Thickness(0, 0, 4, 0), BorderThickness = new Thickness(1), BorderBrush = Brushes.Gray });
+            Grid.SetRow(statusPanel, 1);
+            innerGrid.Children.Add(statusPanel);
+            rootGrid.Children.Add(innerGrid);
+
+            var thumbnailBorder = new Border { Name = "ThumbnailBorder", Margin = new Thickness(4) };
+            Grid.SetColumn(thumbnailBorder, 1);
+            rootGrid.Children.Add(thumbnailBorder);
+            Child = rootGrid;
+        }
+
 		private void BuildingLabel_DragEnter(object sender, DragEventArgs e)
         {
+            // Ett annat kort hålls över detta - länka när hover-timern slår till
+            if (e.Data.GetData("BuildingLabel") is BuildingLabel draggedLabel && draggedLabel != this)
+            {
+                hoveredOverLabel = draggedLabel;
+                Background = new SolidColorBrush(Colors.LightBlue);
+                if (hoverTimer == null)
+                {
+                    hoverTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+                    hoverTimer.Tick += HoverTimer_Tick;
+                }
+                hoverTimer.Start();
+            }
+        }
+
+        private void HoverTimer_Tick(object? sender, EventArgs e)
+        {
+            hoverTimer?.Stop();
+            if (hoveredOverLabel != null)
+                HoverLinkRequest?.Invoke(this, hoveredOverLabel);
         }
 
         private void BuildingLabel_DragLeave(object sender, DragEventArgs e)
         {
+            hoverTimer?.Stop();
+            hoveredOverLabel = null;
+            Background = new SolidColorBrush(Colors.LightGray);
         }
 
         private void BuildingLabel_Drop(object sender, DragEventArgs e)
