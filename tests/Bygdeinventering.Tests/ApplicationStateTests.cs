@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Bygdeinventering.Models;
@@ -61,6 +62,23 @@ namespace Bygdeinventering.Tests
             Assert.Equal(2, state.Byar[1].Buildings.Count);
             Assert.Same(ladan, state.Byar[0].Buildings[0]);
             Assert.Equal("Nytt tak", ladan.Fritext);
+        }
+
+        [Fact]
+        public void ImportThatFailsLeavesTheWorkAsItWas()
+        {
+            var state = new ApplicationState();
+
+            Assert.Throws<InvalidOperationException>(() => state.ImportOrt(RowsThenFailure()));
+
+            Assert.Empty(state.Byar);
+            Assert.Null(state.SelectedById);
+        }
+
+        private static IEnumerable<Ort> RowsThenFailure()
+        {
+            yield return new Ort { By = "Norrby", ByggId = 1, PNamn = "Ladan" };
+            throw new InvalidOperationException("Databasen svarar inte");
         }
     }
 }
