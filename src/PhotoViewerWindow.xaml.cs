@@ -85,7 +85,7 @@ namespace Bygdeinventering
             if (photoImage.Source != null && currentZoom != 1.0)
             {
                 // Låt bilden växa sig större än fönstret med scrollrutan
-                photoImage.Stretch = Stretch.None;
+                photoImage.Stretch = Stretch.Uniform;
                 // Source size is in device-independent units; a 1000-wide source at zoom 1.2 gives
                 // a 1200-wide element, so horizontal scrolling appears.
                 photoImage.Width = photoImage.Source.Width * currentZoom;
