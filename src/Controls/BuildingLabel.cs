@@ -43,7 +43,7 @@ namespace Bygdeinventering.Controls
 		private bool isInCanvas;
 		private DispatcherTimer? hoverTimer;
 
-		private BuildingLabel? hoveredOverLabel;
+		private BuildingLabel? hoveringLabel;
 		public event EventHandler<BuildingLabel>? HoverLinkRequest;
 
 	   	public string LabelText { get; set; } = "";
@@ -142,7 +142,7 @@ namespace Bygdeinventering.Controls
             // Ett annat kort hålls över detta - länka när hover-timern slår till
             if (e.Data.GetData("BuildingLabel") is BuildingLabel draggedLabel && draggedLabel != this)
             {
-                hoveredOverLabel = draggedLabel;
+                hoveringLabel = draggedLabel;
                 Background = new SolidColorBrush(Colors.LightBlue);
                 if (hoverTimer == null)
                 {
@@ -156,14 +156,14 @@ namespace Bygdeinventering.Controls
         private void HoverTimer_Tick(object? sender, EventArgs e)
         {
             hoverTimer?.Stop();
-            if (hoveredOverLabel != null)
-                HoverLinkRequest?.Invoke(this, hoveredOverLabel);
+            if (hoveringLabel != null)
+                HoverLinkRequest?.Invoke(this, hoveringLabel);
         }
 
         private void BuildingLabel_DragLeave(object sender, DragEventArgs e)
         {
             hoverTimer?.Stop();
-            hoveredOverLabel = null;
+            hoveringLabel = null;
             Background = new SolidColorBrush(Colors.LightGray);
         }
 
@@ -173,7 +173,7 @@ namespace Bygdeinventering.Controls
             hoverTimer?.Stop();
             // Clearing the hover target together with the timer keeps a later tick from acting on
             // a stale card.
-            hoveredOverLabel = null;
+            hoveringLabel = null;
             // Återställ bakgrund
             Background = new SolidColorBrush(Colors.LightGray);
         }
